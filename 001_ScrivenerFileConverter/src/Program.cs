@@ -116,7 +116,7 @@ namespace ScrivenerFileConverter
             case "epub":
             case "txt":
             case "ps":
-            case "argml":
+            case "wordml":
             case "dot":
             case "dotx":
             case "docm":
@@ -158,23 +158,23 @@ namespace ScrivenerFileConverter
         switch (ffInfo.LoadFormat)
         {
             case LoadFormat.Doc:
-                Console.WriteLine("\tMicrosoft arg 97-2003 document."); break;
+                Console.WriteLine("\tMicrosoft Word 97-2003 document."); break;
             case LoadFormat.Dot:
-                Console.WriteLine("\tMicrosoft arg 97-2003 template."); break;
+                Console.WriteLine("\tMicrosoft Word 97-2003 template."); break;
             case LoadFormat.Docx:
-                 Console.WriteLine("\tOffice Open XML argprocessingML Macro-Free Document."); break;
+                 Console.WriteLine("\tOffice Open XML WordprocessingML Macro-Free Document."); break;
             case LoadFormat.Docm:
-                Console.WriteLine("\tOffice Open XML argprocessingML Macro-Enabled Document."); break;
+                Console.WriteLine("\tOffice Open XML WordprocessingML Macro-Enabled Document."); break;
             case LoadFormat.Dotx:
-                Console.WriteLine("\tOffice Open XML argprocessingML Macro-Free Template."); break;
+                Console.WriteLine("\tOffice Open XML WordprocessingML Macro-Free Template."); break;
             case LoadFormat.Dotm:
-                Console.WriteLine("\tOffice Open XML argprocessingML Macro-Enabled Template."); break;
+                Console.WriteLine("\tOffice Open XML WordprocessingML Macro-Enabled Template."); break;
             case LoadFormat.FlatOpc:
                 Console.WriteLine("\tFlat OPC document."); break;
             case LoadFormat.Rtf:
                 Console.WriteLine("\tRTF format."); break;
             case LoadFormat.WordML:
-                Console.WriteLine("\tMicrosoft arg 2003 argprocessingML format."); break;
+                Console.WriteLine("\tMicrosoft Word 2003 WordprocessingML format."); break;
             case LoadFormat.Html:
                 Console.WriteLine("\tHTML format."); break;
             case LoadFormat.Mhtml:
@@ -342,10 +342,10 @@ namespace ScrivenerFileConverter
              "USAGE: Aspose [in_path\\input_filename.ext] [out_path\\output_filename] [ext]\n\n" +
              "IMPORTABLE EXTENSIONS:\n" +
              "rtf, docx, doc, odt, ott, html, mhtml, txt, mobi, docm, dot,\n" +
-             "dotx, DocPrearg6, xml, flatopc\n\n" +
+             "dotx, DocPreWord6, xml, flatopc\n\n" +
              "EXPORTABLE EXTENSIONS:\n" +
              "rtf, docx, doc, odt, ott, html, pdf, xps, mhtml, epub, txt,\n" +
-             "ps, argml, dot, dotx, docm, dotm, xml, xaml, jpg, tiff, svg, swf,\n" +
+             "ps, wordml, dot, dotx, docm, dotm, xml, xaml, jpg, tiff, svg, swf,\n" +
              "emf, bmp, png \n\n" +
              "Copyright Example Corp 2020");
     }
