@@ -6,12 +6,6 @@ public class FileConverterTests
 {
     static (int Exit, string Output) Convert(Workspace work, params string[] args) => work.Start("ScrivenerFileConverter", args);
 
-    static void AssertConverted((int Exit, string Output) run)
-    {
-        Assert.Contains("Successfully converted", run.Output);
-        Assert.Equal(0, run.Exit);
-    }
-
     [Fact]
     public void FewerThanThreeArgumentsPrintTheHelp()
     {
@@ -46,7 +40,7 @@ public class FileConverterTests
         var run = Convert(work, "book.rtf", "out", "rtf");
         Assert.Contains("There was an error setting the license: ", run.Output);
         Assert.Contains("Aspose.Words.lic", run.Output);
-        AssertConverted(run);
+        Workspace.AssertConverted(run);
         Assert.StartsWith(@"{\rtf", work.Read("out.rtf"));
     }
 
@@ -59,7 +53,7 @@ public class FileConverterTests
     public void PdfSettingsReachTheFile(string settings, string tagged, bool outline, string standard)
     {
         using var work = new Workspace();
-        AssertConverted(Convert(work, ["book.rtf", "out", "pdf", .. settings.Split(' ')]));
+        Workspace.AssertConverted(Convert(work, ["book.rtf", "out", "pdf", .. settings.Split(' ')]));
         var metadata = work.Run("pdfinfo", "-meta", "out.pdf").Output;
         Assert.Contains(standard, metadata);
         Assert.Equal(standard != "", metadata.Contains("pdfaid"));
@@ -71,7 +65,7 @@ public class FileConverterTests
     public void EpubIsSplitAtHeadings()
     {
         using var work = new Workspace();
-        AssertConverted(Convert(work, "book.rtf", "out", "epub"));
+        Workspace.AssertConverted(Convert(work, "book.rtf", "out", "epub"));
         using var epub = ZipFile.OpenRead(work.Path("out.epub"));
         Assert.Equal("application/epub+zip", new StreamReader(epub.GetEntry("mimetype")!.Open()).ReadToEnd());
         Assert.Equal(2, epub.Entries.Count(entry => entry.FullName.Contains("section")));
@@ -83,7 +77,7 @@ public class FileConverterTests
     public void HtmlAndXhtmlGoToOutHtml(string ext, bool xhtml)
     {
         using var work = new Workspace();
-        AssertConverted(Convert(work, "book.rtf", "out", ext));
+        Workspace.AssertConverted(Convert(work, "book.rtf", "out", ext));
         var html = Regex.Replace(work.Read("out.html"), @"\s+", " ");
         Assert.Contains("Second page text.", html);
         Assert.Equal(xhtml, html.Contains("xmlns=\"http://www.w3.org/1999/xhtml\""));
@@ -97,7 +91,7 @@ public class FileConverterTests
     public void PageImagesOnePerPage(string ext, string magic)
     {
         using var work = new Workspace();
-        AssertConverted(Convert(work, "book.rtf", "out", ext));
+        Workspace.AssertConverted(Convert(work, "book.rtf", "out", ext));
         Assert.StartsWith(magic, work.Read("out00000." + ext));
         Assert.StartsWith(magic, work.Read("out00001." + ext));
         Assert.False(File.Exists(work.Path("out00002." + ext)));
@@ -111,7 +105,7 @@ public class FileConverterTests
     public void OtherExtensionsTakeTheirFormatFromTheName(string ext, string marker)
     {
         using var work = new Workspace();
-        AssertConverted(Convert(work, "book.rtf", "out", ext));
+        Workspace.AssertConverted(Convert(work, "book.rtf", "out", ext));
         Assert.Contains(marker, work.Read("out." + ext));
     }
 
@@ -135,9 +129,9 @@ public class FileConverterTests
     public void ReadsBackWhatItWrites(string ext, string detected)
     {
         using var work = new Workspace();
-        AssertConverted(Convert(work, "book.rtf", "book", ext));
+        Workspace.AssertConverted(Convert(work, "book.rtf", "book", ext));
         var run = Convert(work, "book." + ext, "back", "txt");
-        AssertConverted(run);
+        Workspace.AssertConverted(run);
         Assert.Contains(detected, run.Output);
         Assert.Contains("Second page text.", File.ReadAllText(work.Path("back.txt")));
     }

@@ -3,12 +3,6 @@ public class RtfConverterTests
 {
     static (int Exit, string Output) Convert(Workspace work, params string[] args) => work.Start("ScrivenerRtfConverter", args);
 
-    static void AssertConverted((int Exit, string Output) run)
-    {
-        Assert.Contains("Successfully converted", run.Output);
-        Assert.Equal(0, run.Exit);
-    }
-
     [Fact]
     public void NotThreeArgumentsPrintTheHelp()
     {
@@ -45,7 +39,7 @@ public class RtfConverterTests
     public void ConvertsRtfToEachFormat(string ext, string marker)
     {
         using var work = new Workspace();
-        AssertConverted(Convert(work, "book.rtf", "out", ext));
+        Workspace.AssertConverted(Convert(work, "book.rtf", "out", ext));
         Assert.Contains(marker, work.Read("out." + ext));
     }
 
@@ -56,8 +50,8 @@ public class RtfConverterTests
     public void ConvertsOtherInputs(string ext)
     {
         using var work = new Workspace();
-        AssertConverted(Convert(work, "book.rtf", "book", ext));
-        AssertConverted(Convert(work, "book." + ext, "back", "rtf"));
+        Workspace.AssertConverted(Convert(work, "book.rtf", "book", ext));
+        Workspace.AssertConverted(Convert(work, "book." + ext, "back", "rtf"));
         Assert.Contains("Second page text.", work.Read("back.rtf"));
     }
 }

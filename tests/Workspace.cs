@@ -22,6 +22,13 @@ public sealed class Workspace : IDisposable
     public (int Exit, string Output) Start(string program, params string[] args) =>
         Run("dotnet", [System.IO.Path.Combine(AppContext.BaseDirectory, program + ".dll"), .. args]);
 
+    /// <summary>Asserts that a started program reported success.</summary>
+    public static void AssertConverted((int Exit, string Output) run)
+    {
+        Assert.Contains("Successfully converted", run.Output);
+        Assert.Equal(0, run.Exit);
+    }
+
     public (int Exit, string Output) Run(string program, params string[] args)
     {
         var info = new ProcessStartInfo(program) { WorkingDirectory = Dir, RedirectStandardOutput = true, RedirectStandardError = true };
