@@ -89,6 +89,7 @@ namespace Aspose.Words
     {
         readonly LibreOffice source;
         string pdf;
+        int? pageCount;
 
         public Document(string fileName)
         {
@@ -96,8 +97,8 @@ namespace Aspose.Words
             source = new LibreOffice(fileName, format is LoadFormat.Html or LoadFormat.Mhtml ? LibreOffice.HtmlFilter : null, format == LoadFormat.Mhtml);
         }
 
-        /// <summary>Pages of the document rendered to PDF.</summary>
-        public int PageCount => LibreOffice.PageCount(Pdf());
+        /// <summary>Pages of the document rendered to PDF, counted once.</summary>
+        public int PageCount => pageCount ??= LibreOffice.PageCount(Pdf());
 
         /// <summary>Saves in the format of the file name's extension.</summary>
         public void Save(string fileName)
@@ -145,8 +146,8 @@ namespace Aspose.Words
             {
                 var dir = Directory.CreateTempSubdirectory("stand-in").FullName;
                 AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(dir, true);
-                source.Save(Path.Combine(dir, "document.pdf"), "pdf");
                 pdf = Path.Combine(dir, "document.pdf");
+                source.Save(pdf, "pdf");
             }
             return pdf;
         }
