@@ -146,8 +146,9 @@ namespace Aspose.Words
             {
                 var dir = Directory.CreateTempSubdirectory("stand-in").FullName;
                 AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(dir, true);
-                pdf = Path.Combine(dir, "document.pdf");
-                source.Save(pdf, "pdf");
+                var file = Path.Combine(dir, "document.pdf");
+                source.Save(file, "pdf");
+                pdf = file;
             }
             return pdf;
         }
