@@ -53,7 +53,10 @@ public class FileConverterTests
     public void PdfSettingsReachTheFile(string settings, string tagged, bool outline, string standard)
     {
         using var work = new Workspace();
-        Workspace.AssertConverted(Convert(work, ["book.rtf", "out", "pdf", .. settings.Split(' ')]));
+        var run = Convert(work, ["book.rtf", "out", "pdf", .. settings.Split(' ')]);
+        Workspace.AssertConverted(run);
+        // Without img_ppi no downsampling target is set, so pictures are not resampled to 0 ppi.
+        Assert.Equal(settings.Contains("img_ppi="), run.Output.Contains("Pdf Resolution: "));
         var metadata = work.Run("pdfinfo", "-meta", "out.pdf").Output;
         Assert.Contains(standard, metadata);
         Assert.Equal(standard != "", metadata.Contains("pdfaid"));

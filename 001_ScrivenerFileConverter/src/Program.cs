@@ -230,11 +230,14 @@ namespace ScrivenerFileConverter
 
             // With ResolutionThreshold set one above Resolution, only images above docPPI+1 ppi
             // are resampled down to docPPI. For example, img_ppi=150 gives a threshold of 151.
-            saveOptions6.DownsampleOptions.Resolution = docPPI;
-            saveOptions6.DownsampleOptions.ResolutionThreshold = docPPI + 1;
+            // Zero (no img_ppi) keeps the default downsampling.
+            if (docPPI > 0) {
+              saveOptions6.DownsampleOptions.Resolution = docPPI;
+              saveOptions6.DownsampleOptions.ResolutionThreshold = docPPI + 1;
 
-            Console.WriteLine("Pdf Resolution: " + docPPI.ToString());
-            Console.WriteLine("Pdf ResolutionThreshold: " + (docPPI+1).ToString());
+              Console.WriteLine("Pdf Resolution: " + docPPI.ToString());
+              Console.WriteLine("Pdf ResolutionThreshold: " + (docPPI+1).ToString());
+            }
 
             // Specify how many heading levels should appear in the document outline.
             if (outlineLevels > 0) {
