@@ -299,7 +299,7 @@ namespace ScrivenerFileConverter
                 saveOptions6.PageIndex = i;
                 // The page number is zero-based and padded to five digits, with no separator after
                 // destinationPath. For example, "out" and page 3 gives "out00003.jpg".
-                doc.Save (destinationPath + i.ToString("D" + 5.ToString()) + ".jpg", saveOptions6);
+                doc.Save (destinationPath + i.ToString("D5") + ".jpg", saveOptions6);
             }    
         } else if (exportExt == "png") {
 
@@ -308,7 +308,7 @@ namespace ScrivenerFileConverter
 
             for (int i = 0; i < doc.PageCount; i++) {
                 saveOptions6.PageIndex = i;
-                doc.Save (destinationPath + i.ToString("D" + 5.ToString()) + ".png", saveOptions6);
+                doc.Save (destinationPath + i.ToString("D5") + ".png", saveOptions6);
             }    
         } else if (exportExt == "bmp") {
             ImageSaveOptions saveOptions6 = new ImageSaveOptions (SaveFormat.Bmp);
@@ -316,7 +316,7 @@ namespace ScrivenerFileConverter
 
             for (int i = 0; i < doc.PageCount; i++) {
                 saveOptions6.PageIndex = i;
-                doc.Save (destinationPath + i.ToString("D" + 5.ToString()) + ".bmp", saveOptions6);
+                doc.Save (destinationPath + i.ToString("D5") + ".bmp", saveOptions6);
             }    
         } else if (exportExt == "emf") {
 
@@ -325,7 +325,7 @@ namespace ScrivenerFileConverter
 
             for (int i = 0; i < doc.PageCount; i++) {
                 saveOptions6.PageIndex = i;
-                doc.Save (destinationPath + i.ToString("D" + 5.ToString()) + ".emf", saveOptions6);
+                doc.Save (destinationPath + i.ToString("D5") + ".emf", saveOptions6);
             }    
         } else {
             // Every other supported extension uses the save format that Aspose.Words infers from
