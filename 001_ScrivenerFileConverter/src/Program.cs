@@ -208,32 +208,32 @@ namespace ScrivenerFileConverter
 
         if (exportExt == "epub") {
             // Could also use pagecount split criteria and multi-file destinationPath
-            HtmlSaveOptions saveOptions6 = new HtmlSaveOptions();
-            saveOptions6.Encoding = System.Text.Encoding.UTF8;
+            HtmlSaveOptions saveOptions = new HtmlSaveOptions();
+            saveOptions.Encoding = System.Text.Encoding.UTF8;
             // Each heading paragraph starts a new part inside the EPUB, but the output is still
             // one file.
-            saveOptions6.DocumentSplitCriteria = DocumentSplitCriteria.HeadingParagraph;
-            saveOptions6.ExportDocumentProperties = true;
-            saveOptions6.SaveFormat = SaveFormat.Epub;
+            saveOptions.DocumentSplitCriteria = DocumentSplitCriteria.HeadingParagraph;
+            saveOptions.ExportDocumentProperties = true;
+            saveOptions.SaveFormat = SaveFormat.Epub;
 
-            doc.Save(destinationPath + "." + destinationExt, saveOptions6);
+            doc.Save(destinationPath + "." + destinationExt, saveOptions);
         } else if (exportExt == "pdf") {
             Console.WriteLine( "Pdf JpegQuality: " + jpgQuality.ToString());
 
             // Create and setup an instance of PdfSaveOptions to customize output document(s).
-            PdfSaveOptions saveOptions6 = new PdfSaveOptions();
-            saveOptions6.ImageCompression = PdfImageCompression.Jpeg;
-            saveOptions6.JpegQuality = jpgQuality;
+            PdfSaveOptions saveOptions = new PdfSaveOptions();
+            saveOptions.ImageCompression = PdfImageCompression.Jpeg;
+            saveOptions.JpegQuality = jpgQuality;
 
-            saveOptions6.ExportDocumentStructure = exportStructure;
+            saveOptions.ExportDocumentStructure = exportStructure;
             Console.WriteLine("Pdf ExportDocumentStructure: " + exportStructure.ToString());
 
             // With ResolutionThreshold set one above Resolution, only images above docPPI+1 ppi
             // are resampled down to docPPI. For example, img_ppi=150 gives a threshold of 151.
             // Zero (no img_ppi) keeps the default downsampling.
             if (docPPI > 0) {
-              saveOptions6.DownsampleOptions.Resolution = docPPI;
-              saveOptions6.DownsampleOptions.ResolutionThreshold = docPPI + 1;
+              saveOptions.DownsampleOptions.Resolution = docPPI;
+              saveOptions.DownsampleOptions.ResolutionThreshold = docPPI + 1;
 
               Console.WriteLine("Pdf Resolution: " + docPPI.ToString());
               Console.WriteLine("Pdf ResolutionThreshold: " + (docPPI+1).ToString());
@@ -242,15 +242,15 @@ namespace ScrivenerFileConverter
             // Specify how many heading levels should appear in the document outline.
             if (outlineLevels > 0) {
 
-              saveOptions6.OutlineOptions.HeadingsOutlineLevels = outlineLevels;
+              saveOptions.OutlineOptions.HeadingsOutlineLevels = outlineLevels;
               Console.WriteLine("Pdf HeadingsOutlineLevels: " + outlineLevels.ToString());
 
               // This option will make the built-in document outline (also known as bookmarks panel) display all nested heading levels in their entirety.
               // by creating missing outline levels (i.e. guess which "missing" heading levels should appear in the outline based on the context).
-              saveOptions6.OutlineOptions.CreateMissingOutlineLevels = true;
+              saveOptions.OutlineOptions.CreateMissingOutlineLevels = true;
 
               // Specify whether to expand all levels or not when opening the output PDF file.
-              saveOptions6.OutlineOptions.ExpandedOutlineLevels = levelsToExpand;
+              saveOptions.OutlineOptions.ExpandedOutlineLevels = levelsToExpand;
               Console.WriteLine("Pdf ExpandedOutlineLevels: " + levelsToExpand.ToString());
 
             }
@@ -258,74 +258,74 @@ namespace ScrivenerFileConverter
             // Set PDF/A Export options
             if (pdfStd == 1) {
                 //Export as PDF/A-1a if specified.
-                saveOptions6.Compliance = PdfCompliance.PdfA1a;
+                saveOptions.Compliance = PdfCompliance.PdfA1a;
                 // The PDF/A blocks run after the general settings so that they override them.
                 // PDF/A-1a forces structure export even when export_structure was not given.
-                saveOptions6.ExportDocumentStructure = true;
-                saveOptions6.ImageCompression = PdfImageCompression.Jpeg;
-                saveOptions6.DownsampleOptions.DownsampleImages = false;
+                saveOptions.ExportDocumentStructure = true;
+                saveOptions.ImageCompression = PdfImageCompression.Jpeg;
+                saveOptions.DownsampleOptions.DownsampleImages = false;
                 Console.WriteLine("Pdf Compliance PdfA1a: ExportDocumentStructure + don't downsample images");
             } else if (pdfStd == 2) {
                 //Export as PDF/A-1b if specified.
-                saveOptions6.Compliance = PdfCompliance.PdfA1b;
-                saveOptions6.ImageCompression = PdfImageCompression.Jpeg;
-                saveOptions6.DownsampleOptions.DownsampleImages = false;
+                saveOptions.Compliance = PdfCompliance.PdfA1b;
+                saveOptions.ImageCompression = PdfImageCompression.Jpeg;
+                saveOptions.DownsampleOptions.DownsampleImages = false;
                 // PDF/A-1b discards any jpg_quality value and always writes at quality 100 in
                 // CMYK.
-                saveOptions6.JpegQuality = 100;
-                saveOptions6.ImageColorSpaceExportMode = PdfImageColorSpaceExportMode.SimpleCmyk;
+                saveOptions.JpegQuality = 100;
+                saveOptions.ImageColorSpaceExportMode = PdfImageColorSpaceExportMode.SimpleCmyk;
                 Console.WriteLine("Pdf Compliance PdfA1b: Don't downsample images + jpeg quality 100% + ImageColorSpaceExportMode=SimpleCmyk");
             }
             // The extension is fixed here rather than taken from destinationExt.
-            doc.Save(destinationPath + ".pdf", saveOptions6);
+            doc.Save(destinationPath + ".pdf", saveOptions);
         } else if (exportExt == "html") {
-            HtmlSaveOptions saveOptions6 = new HtmlSaveOptions();
-            saveOptions6.Encoding = System.Text.Encoding.UTF8;
-            saveOptions6.HtmlVersion = HtmlVersion.Html5;
-            doc.Save(destinationPath + ".html", saveOptions6);
+            HtmlSaveOptions saveOptions = new HtmlSaveOptions();
+            saveOptions.Encoding = System.Text.Encoding.UTF8;
+            saveOptions.HtmlVersion = HtmlVersion.Html5;
+            doc.Save(destinationPath + ".html", saveOptions);
         } else if (exportExt == "xhtml") {
-            HtmlSaveOptions saveOptions6 = new HtmlSaveOptions();
-            saveOptions6.Encoding = System.Text.Encoding.UTF8;
-            saveOptions6.HtmlVersion = HtmlVersion.Xhtml;
+            HtmlSaveOptions saveOptions = new HtmlSaveOptions();
+            saveOptions.Encoding = System.Text.Encoding.UTF8;
+            saveOptions.HtmlVersion = HtmlVersion.Xhtml;
             // XHTML output still gets the ".html" extension.
-            doc.Save(destinationPath + ".html", saveOptions6);        
+            doc.Save(destinationPath + ".html", saveOptions);        
         } else if (exportExt == "jpg") {
-            ImageSaveOptions saveOptions6 = new ImageSaveOptions (SaveFormat.Jpeg);
+            ImageSaveOptions saveOptions = new ImageSaveOptions (SaveFormat.Jpeg);
             // One page per save call. PageIndex advances in the loop so that each page becomes its
             // own file.
-            saveOptions6.PageCount = 1;
+            saveOptions.PageCount = 1;
 
             for (int i = 0; i < doc.PageCount; i++) {
-                saveOptions6.PageIndex = i;
+                saveOptions.PageIndex = i;
                 // The page number is zero-based and padded to five digits, with no separator after
                 // destinationPath. For example, "out" and page 3 gives "out00003.jpg".
-                doc.Save (destinationPath + i.ToString("D5") + ".jpg", saveOptions6);
+                doc.Save (destinationPath + i.ToString("D5") + ".jpg", saveOptions);
             }    
         } else if (exportExt == "png") {
 
-            ImageSaveOptions saveOptions6 = new ImageSaveOptions (SaveFormat.Png);
-            saveOptions6.PageCount = 1;
+            ImageSaveOptions saveOptions = new ImageSaveOptions (SaveFormat.Png);
+            saveOptions.PageCount = 1;
 
             for (int i = 0; i < doc.PageCount; i++) {
-                saveOptions6.PageIndex = i;
-                doc.Save (destinationPath + i.ToString("D5") + ".png", saveOptions6);
+                saveOptions.PageIndex = i;
+                doc.Save (destinationPath + i.ToString("D5") + ".png", saveOptions);
             }    
         } else if (exportExt == "bmp") {
-            ImageSaveOptions saveOptions6 = new ImageSaveOptions (SaveFormat.Bmp);
-            saveOptions6.PageCount = 1;
+            ImageSaveOptions saveOptions = new ImageSaveOptions (SaveFormat.Bmp);
+            saveOptions.PageCount = 1;
 
             for (int i = 0; i < doc.PageCount; i++) {
-                saveOptions6.PageIndex = i;
-                doc.Save (destinationPath + i.ToString("D5") + ".bmp", saveOptions6);
+                saveOptions.PageIndex = i;
+                doc.Save (destinationPath + i.ToString("D5") + ".bmp", saveOptions);
             }    
         } else if (exportExt == "emf") {
 
-            ImageSaveOptions saveOptions6 = new ImageSaveOptions (SaveFormat.Emf);
-            saveOptions6.PageCount = 1;
+            ImageSaveOptions saveOptions = new ImageSaveOptions (SaveFormat.Emf);
+            saveOptions.PageCount = 1;
 
             for (int i = 0; i < doc.PageCount; i++) {
-                saveOptions6.PageIndex = i;
-                doc.Save (destinationPath + i.ToString("D5") + ".emf", saveOptions6);
+                saveOptions.PageIndex = i;
+                doc.Save (destinationPath + i.ToString("D5") + ".emf", saveOptions);
             }    
         } else {
             // Every other supported extension uses the save format that Aspose.Words infers from
